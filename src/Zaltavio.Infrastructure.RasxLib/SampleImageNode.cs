@@ -1,0 +1,110 @@
+using System.Text;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.IO.Compression;
+using System.Xml;
+
+namespace Zaltavio.Infrastructure.RasxLib
+{
+    public class SampleImageNode : Node
+    {
+        public SampleImageInfo ImageInfo { get; set; }
+        public Bitmap Image { get; set; }
+
+        public SampleImageNode()
+            : base()
+        {
+            ImageInfo = new SampleImageInfo();
+            Image = null;
+        }
+
+        public override void WriteData(ZipArchive archive, int index)
+        {
+            string xmlFileName = "SampleImageInfo" + index.ToString() + ".xml";
+            string xmlEntryName = "Data" + index.ToString() + "/" + xmlFileName;
+
+            string xml = string.Empty;
+            using (StringWriterUTF8 sw = new StringWriterUTF8())
+            {
+                //Write the XML
+                XmlWriterSettings settings = new XmlWriterSettings
+                {
+                    OmitXmlDeclaration = false,
+                    Indent = true,
+                    ConformanceLevel = ConformanceLevel.Document,
+                    Encoding = new UTF8Encoding(true),
+                    NewLineOnAttributes = true,
+                };
+
+                using (XmlWriter writer = XmlWriter.Create(sw, settings))
+                {
+                    ImageInfo.WriteXML(writer);
+                }
+
+                xml = sw.ToString();
+            }
+            using (Stream zipStream = archive.CreateEntry(xmlEntryName).Open())
+            {
+                using (StreamWriter zipStrm = new StreamWriter(zipStream, System.Text.Encoding.UTF8))
+                {
+                    zipStrm.Write(xml);
+                }
+            }
+            ContentHashList[xmlFileName] = Node.ComputeContentHash(xml);
+
+            //Write the Sample Image
+            if (Image != null)
+            {
+                string filename = "Image" + index.ToString() + ".png";
+                xmlEntryName = "Data" + index.ToString() + "/" + filename;
+                using (Stream zipStream = archive.CreateEntry(xmlEntryName).Open())
+                {
+                    Image.Save(zipStream, ImageFormat.Png);
+                }
+            }
+        }
+
+        public override void ReadData(ZipArchive archive, string name, int index)
+        {
+            string xmlFileName = "SampleImageInfo" + index.ToString() + ".xml";
+            string xmlEntryName = name + "/" + xmlFileName;
+
+            ZipArchiveEntry entry = archive.GetEntry(xmlEntryName);
+            string xml = string.Empty;
+            if (entry != null)
+            {
+                using (Stream zipStream = entry.Open())
+                {
+                    using (StreamReader zipStrm = new StreamReader(zipStream, System.Text.Encoding.UTF8))
+                    {
+                        xml = zipStrm.ReadToEnd();
+                    }
+                }
+                ContentHashList[xmlFileName] = Node.ComputeContentHash(xml);
+
+
+                using (StringReader sr = new StringReader(xml))
+                {
+                    using (XmlReader reader = XmlReader.Create(sr))
+                    {
+                        ImageInfo.ReadXML(reader);
+                    }
+                }
+            }
+
+            //read the sample image
+            string filename = "Image" + index.ToString() + ".png";
+            xmlEntryName = name + "/" + filename;
+            entry = archive.GetEntry(xmlEntryName);
+            if (entry != null)
+            {
+                using (Stream zipStream = entry.Open())
+                {
+                    System.Drawing.Image i = System.Drawing.Image.FromStream(zipStream);
+                    Image = i as Bitmap;
+                }
+            }
+        }
+    }
+}
