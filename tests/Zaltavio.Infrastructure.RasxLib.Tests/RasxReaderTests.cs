@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using Xunit;
+using Zaltavio.Infrastructure.IO;
+using Zaltavio.Infrastructure.RasxLib;
+
+namespace Zaltavio.Infrastructure.RasxLib.Tests
+{
+    public class RasxReaderTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+
+        public RasxReaderTests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(folder, true);
+        }
+
+        internal static RIData MakeProfile(double[][] points, params string[] header)
+        {
+            RIData data = new RIData();
+            for (int i = 0; i < header.Length; i += 2)
+            {
+                data.Header[header[i]] = header[i + 1];
+            }
+            data.Profile.SetNumberOfPoints(points.Length, points[0].Length - 1);
+            for (int p = 0; p < points.Length; p++)
+            {
+                data.Profile.SetLocation(points[p][0], p);
+                for (int v = 1; v < points[p].Length; v++)
+                {
+                    data.Profile.SetValue(points[p][v], p, v - 1);
+                }
+            }
+            return data;
+        }
+
+        private static readonly double[][] FirstPoints = { new[] { 20.0, 100, 1 }, new[] { 20.01, 150.5, 1 }, new[] { 20.02, 120, 2 } };
+
+        private static readonly string[] FirstHeader =
+        {
+            "*FILE_SAMPLE", "Si wafer", "*FILE_OPERATOR", "Operator", "*FILE_DATA_TYPE", "RAS_RAW",
+            "*HW_GONIOMETER_ID", "GON0021", "*HW_COUNTER_ID-0", "CUT0051",
+            "*HW_GONIOMETER_RADIUS-0", "300.0", "*HW_GONIOMETER_RADIUS-3", "187.5",
+            "*HW_XG_TARGET_NAME", "Cu", "*HW_XG_WAVE_LENGTH_ALPHA1", "1.540593", "*MEAS_COND_XG_VOLTAGE", "40",
+            "*MEAS_COND_COUNTER_PHABASE", "20", "*MEAS_COND_OPT_NAME", "BB",
+            "*MEAS_SCAN_AXIS_X", "TwoThetaOmega", "*MEAS_SCAN_START", "20.0", "*MEAS_SCAN_RESOLUTION_X", "0.0001",
+            "*MEAS_SCAN_START_TIME", "2026-01-02 03:04:05",
+            "*SAMPLE_INDEX_H", "0", "*SAMPLE_THICKNESS", "0.5",
+            "*MEAS_3DE_STEP_AXIS_INTERNAL", "Omega", "*MEAS_3DE_STEP_START", "-1.0", "*MEAS_3DE_PHI_ORIGIN", "45.0",
+            "*MEAS_COND_AXIS_NAME_INTERNAL-0", "TwoTheta", "*MEAS_COND_AXIS_POSITION-0", "40.0",
+            "*MEAS_COND_AXIS_NAME_INTERNAL-1", "kV", "*MEAS_COND_AXIS_UNIT-1", "kV",
+            "*MEAS_UNKNOWN_KEY", "kept",
+        };
+
+        internal static RISerializableImage MakeImage(int size)
+        {
+            RISerializableImage image = new RISerializableImage();
+            image.Header["*FILE_SAMPLE"] = "Si wafer";
+            image.Header["*MEAS_SCAN_AXIS_X"] = "Omega";
+            image.DTHeader["SIZE1"] = size.ToString();
+            image.DTHeader["SIZE2"] = size.ToString();
+            image.DTHeader["Data_type"] = "unsigned short int";
+            image.DTHeader["DETECTOR_NAMES"] = "HyPix3000";
+            Random random = new Random(7);
+            image.Pixels = new byte[size * size * 2];
+            image.PixelEsds = new byte[size * size * 2];
+            random.NextBytes(image.Pixels);
+            random.NextBytes(image.PixelEsds);
+            return image;
+        }
+
+        private string WriteSample()
+        {
+            RasxReader writer = new RasxReader();
+            writer.AddData(MakeProfile(FirstPoints, FirstHeader));
+            writer.AddData(MakeProfile(new[] { new[] { 1.5, 10 }, new[] { 2.5, 20 } }, "*FILE_SAMPLE", "Quartz", "*MEAS_SCAN_RESOLUTION_X", "0.5"));
+            writer.AddImageData(MakeImage(512));
+            string path = Path.Combine(folder, "sample.rasx");
+            Assert.True(writer.Write(path));
+            return path;
+        }
+
+        [Fact]
+        public void WrittenProfilesAndImagesReadBackEqual()
+        {
+            string path = WriteSample();
+
+            RasxReader reader = new RasxReader();
+            Assert.True(reader.Open(path));
+
+            Assert.True(reader.IsHashAvalable);
+            Assert.True(reader.IsValid);
+            Assert.Equal(2, reader.GetNumberOfData());
+            RIData first = reader.DataList[0];
+            for (int i = 0; i < FirstHeader.Length; i += 2)
+            {
+                Assert.Equal(FirstHeader[i + 1], first.Header[FirstHeader[i]]);
+            }
+            Assert.Equal("Standard", first.Header["*HW_GONIOMETER_NAME"]);
+            Assert.Equal(FirstPoints.Length, first.Profile.GetNumberOfPoints());
+            Assert.Equal(2, first.Profile.GetNumberOfValues());
+            for (int p = 0; p < FirstPoints.Length; p++)
+            {
+                Assert.Equal(FirstPoints[p][0], first.Profile.GetLocation(p));
+                Assert.Equal(FirstPoints[p][1], first.Profile.GetValue(p, 0));
+                Assert.Equal(FirstPoints[p][2], first.Profile.GetValue(p, 1));
+            }
+            RIData second = reader.DataList[1];
+            Assert.Equal("Quartz", second.Header["*FILE_SAMPLE"]);
+            Assert.Equal(2.5, second.Profile.GetLocation(1));
+            Assert.Equal(20, second.Profile.GetValue(1, 0));
+
+            RISerializableImage expected = MakeImage(512);
+            RISerializableImage image = Assert.Single(reader.ImagesList);
+            Assert.Equal(512, image.Width);
+            Assert.Equal(512, image.Height);
+            foreach (KeyValuePair<string, string> pair in expected.DTHeader)
+            {
+                Assert.Equal(pair.Value, image.DTHeader[pair.Key]);
+            }
+            Assert.Equal("Omega", image.Header["*MEAS_SCAN_AXIS_X"]);
+            Assert.Equal(expected.Pixels, image.Pixels);
+            Assert.Equal(expected.PixelEsds, image.PixelEsds);
+        }
+
+        [Fact]
+        public void SkipProfileParseKeepsTheProfileText()
+        {
+            RasxReader reader = new RasxReader() { SkipProfileParse = true };
+            Assert.True(reader.Open(WriteSample()));
+
+            RIData first = reader.DataList[0];
+            Assert.Equal(0, first.Profile.GetNumberOfPoints());
+            Assert.Equal("Si wafer", first.Header["*FILE_SAMPLE"]);
+            Assert.Equal(new[] { "20.0000\t100\t1", "20.0100\t150.5\t1", "20.0200\t120\t2" },
+                first.Profile.ProfileString.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        [Fact]
+        public void HashesInRootXmlTellChangedAndUncheckedFiles()
+        {
+            string path = WriteSample();
+            using (ZipArchive archive = ZipFile.Open(path, ZipArchiveMode.Update))
+            {
+                archive.GetEntry("Data0/Profile0.txt").Delete();
+                using (StreamWriter writer = new StreamWriter(archive.CreateEntry("Data0/Profile0.txt").Open()))
+                {
+                    writer.Write("20.0000\t999\t1\n");
+                }
+            }
+            RasxReader reader = new RasxReader();
+            Assert.True(reader.Open(path));
+            Assert.True(reader.IsHashAvalable);
+            Assert.False(reader.IsValid);
+            Assert.Equal(999, reader.DataList[0].Profile.GetValue(0, 0));
+
+            using (ZipArchive archive = ZipFile.Open(path, ZipArchiveMode.Update))
+            {
+                archive.GetEntry("root.xml").Delete();
+            }
+            Assert.True(reader.Open(path));
+            Assert.False(reader.IsHashAvalable);
+        }
+
+        [Fact]
+        public void UnreadableFilesAndNothingToWriteGiveFalse()
+        {
+            RasxReader reader = new RasxReader();
+            Assert.False(reader.Open(Path.Combine(folder, "missing.rasx")));
+            string notZip = Path.Combine(folder, "text.rasx");
+            File.WriteAllText(notZip, "not a zip archive");
+            Assert.False(reader.Open(notZip));
+
+            Assert.False(reader.Write(Path.Combine(folder, "empty.rasx")));
+            reader.AddData(MakeProfile(FirstPoints));
+            Assert.False(reader.Write(Path.Combine(folder, "missing", "out.rasx")));
+        }
+    }
+}
