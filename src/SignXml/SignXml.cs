@@ -13,7 +13,7 @@ namespace Zaltavio.SignatureLib
     /// <summary>
     /// Signs an XML file with an XML signature.
     /// </summary>
-    class SignXml
+    public class SignXml
     {
         // Key container name for private/public key value.
         private const string containerName = "45DCBE3A-78A7-4BB3-8353-D58873E10D27";
