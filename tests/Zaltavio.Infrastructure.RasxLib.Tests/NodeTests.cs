@@ -100,7 +100,7 @@ namespace Zaltavio.Infrastructure.RasxLib.Tests
             ProfileNode profile = MakeProfileNode();
             profile.WriteData(folder, 0);
             ImageNode image = new ImageNode();
-            image.ImportRISerializableImage(RasxReaderTests.MakeImage(16));
+            image.ImportRISerializableImage(RasxReaderTests.MakeImage(16, "long int", 4));
             image.WriteData(folder, 1);
 
             ProfileNode readProfile = new ProfileNode();

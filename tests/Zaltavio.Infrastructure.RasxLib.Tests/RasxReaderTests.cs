@@ -59,18 +59,18 @@ namespace Zaltavio.Infrastructure.RasxLib.Tests
             "*MEAS_UNKNOWN_KEY", "kept",
         };
 
-        internal static RISerializableImage MakeImage(int size)
+        internal static RISerializableImage MakeImage(int size, string dataType = "unsigned short int", int bytesPerPixel = 2)
         {
             RISerializableImage image = new RISerializableImage();
             image.Header["*FILE_SAMPLE"] = "Si wafer";
             image.Header["*MEAS_SCAN_AXIS_X"] = "Omega";
             image.DTHeader["SIZE1"] = size.ToString();
             image.DTHeader["SIZE2"] = size.ToString();
-            image.DTHeader["Data_type"] = "unsigned short int";
+            image.DTHeader["Data_type"] = dataType;
             image.DTHeader["DETECTOR_NAMES"] = "HyPix3000";
             Random random = new Random(7);
-            image.Pixels = new byte[size * size * 2];
-            image.PixelEsds = new byte[size * size * 2];
+            image.Pixels = new byte[size * size * bytesPerPixel];
+            image.PixelEsds = new byte[size * size * bytesPerPixel];
             random.NextBytes(image.Pixels);
             random.NextBytes(image.PixelEsds);
             return image;
@@ -167,6 +167,38 @@ namespace Zaltavio.Infrastructure.RasxLib.Tests
             }
             Assert.True(reader.Open(path));
             Assert.False(reader.IsHashAvalable);
+        }
+
+        [Fact]
+        public void ImageWithoutDtrekHeaderKeepsItsRasHeader()
+        {
+            RISerializableImage image = new RISerializableImage();
+            image.Header["*MEAS_UNKNOWN_KEY"] = "kept";
+            RasxReader writer = new RasxReader();
+            writer.AddImageData(image);
+            string path = Path.Combine(folder, "empty-dtrek.rasx");
+            Assert.True(writer.Write(path));
+
+            RasxReader reader = new RasxReader();
+            Assert.True(reader.Open(path));
+            RISerializableImage read = Assert.Single(reader.ImagesList);
+            Assert.Empty(read.DTHeader);
+            Assert.Equal("kept", read.Header["*MEAS_UNKNOWN_KEY"]);
+            Assert.Null(read.Pixels);
+        }
+
+        [Fact]
+        public void PixelValuesAreReadRowByRowLittleEndian()
+        {
+            RISerializableImage image = MakeImage(2);
+            image.Pixels = new byte[] { 1, 0, 2, 0, 3, 0, 0, 1 };
+            Assert.Equal(2, image.GetPixelValue(1, 0));
+            Assert.Equal(256, image.GetPixelValue(1, 1));
+
+            image.DTHeader["Data_type"] = "float IEEE";
+            image.Pixels = new byte[16];
+            BitConverter.GetBytes(-1.5f).CopyTo(image.Pixels, 8);
+            Assert.Equal(-1.5, image.GetPixelValue(0, 1));
         }
 
         [Fact]
