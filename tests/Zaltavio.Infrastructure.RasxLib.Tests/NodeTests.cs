@@ -7,20 +7,8 @@ using Zaltavio.Infrastructure.RasxLib;
 
 namespace Zaltavio.Infrastructure.RasxLib.Tests
 {
-    public class NodeTests : IDisposable
+    public class NodeTests : TempFolder
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-
-        public NodeTests()
-        {
-            Directory.CreateDirectory(folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(folder, true);
-        }
-
         private static ProfileNode MakeProfileNode()
         {
             ProfileNode node = new ProfileNode();

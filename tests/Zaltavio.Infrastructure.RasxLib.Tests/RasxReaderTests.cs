@@ -8,20 +8,8 @@ using Zaltavio.Infrastructure.RasxLib;
 
 namespace Zaltavio.Infrastructure.RasxLib.Tests
 {
-    public class RasxReaderTests : IDisposable
+    public class RasxReaderTests : TempFolder
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-
-        public RasxReaderTests()
-        {
-            Directory.CreateDirectory(folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(folder, true);
-        }
-
         internal static RIData MakeProfile(double[][] points, params string[] header)
         {
             RIData data = new RIData();

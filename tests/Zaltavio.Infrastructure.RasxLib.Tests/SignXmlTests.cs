@@ -8,20 +8,8 @@ using Zaltavio.SignatureLib;
 
 namespace Zaltavio.Infrastructure.RasxLib.Tests
 {
-    public class SignXmlTests : IDisposable
+    public class SignXmlTests : TempFolder
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-
-        public SignXmlTests()
-        {
-            Directory.CreateDirectory(folder);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(folder, true);
-        }
-
         private static XmlDocument MakeDocument()
         {
             XmlDocument doc = new XmlDocument() { PreserveWhitespace = true };
