@@ -101,7 +101,7 @@ namespace Zaltavio.SignatureLib
                 };
                 doc.Load(xmlFilename);
 
-                SignToXmlDoc(doc, certificate);
+                if (!SignToXmlDoc(doc, certificate)) { return false; }
 
                 doc.Save(signedXmlFilename);
             }
@@ -122,7 +122,10 @@ namespace Zaltavio.SignatureLib
         /// <returns>Returns true if the document is signed successfully, false otherwise.</returns>
         public static bool SignToXmlDoc(XmlDocument xmlDoc)
         {
-            return SignToXmlDoc(xmlDoc, RsaKey);
+            using (RSA key = RsaKey)
+            {
+                return SignToXmlDoc(xmlDoc, key);
+            }
         }
 
         /// <summary>
@@ -157,6 +160,7 @@ namespace Zaltavio.SignatureLib
         {
             if (xmlDoc == null) { return false; }
             if (certificate == null) { return false; }
+            if (!certificate.HasPrivateKey) { return false; }
 
             // Add certificate to key info.
             KeyInfo keyInfo = new KeyInfo();
@@ -275,8 +279,20 @@ namespace Zaltavio.SignatureLib
                 var signedXml = new SignedXml(documentElement);
                 signedXml.LoadXml((XmlElement)i);
 
-                // Check the signature and return the result.
-                result = signedXml.CheckSignature();
+                // Check the signature against a trusted key, never the key it carries: a certificate
+                // must chain to a trusted root, any other signature must be made with the container's key.
+                KeyInfoX509Data x509Data = signedXml.KeyInfo.OfType<KeyInfoX509Data>().FirstOrDefault();
+                if (x509Data != null && x509Data.Certificates != null && x509Data.Certificates.Count > 0)
+                {
+                    result = signedXml.CheckSignature((X509Certificate2)x509Data.Certificates[0], false);
+                }
+                else
+                {
+                    using (RSA key = RsaKey)
+                    {
+                        result = signedXml.CheckSignature(key);
+                    }
+                }
 
                 if (!result) {
                     // no need to go on checking other signature nodes. 

@@ -33,20 +33,40 @@ namespace Zaltavio.Infrastructure.RasxLib.Tests
             Assert.False(SignXml.VerifyXmlDoc(doc));
 
             Assert.Throws<CryptographicException>(() => SignXml.VerifyXmlDoc(MakeDocument()));
+
+            XmlDocument forged = MakeDocument();
+            SignXml.SignToXmlDoc(forged, new RSACryptoServiceProvider());
+            Assert.False(SignXml.VerifyXmlDoc(forged));
         }
 
         // Data/signer.pfx: a self-signed RSA 2048 certificate with its key, password "test", made once with
         // openssl req -x509 and openssl pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 (what Mono reads).
         [Fact]
-        public void CertificateSignedFileVerifies()
+        public void CertificateSignedFileVerifiesOnceItsCertificateIsTrusted()
         {
             string source = Path.Combine(folder, "report.xml");
             string signed = Path.Combine(folder, "signed.xml");
             MakeDocument().Save(source);
             X509Certificate2 certificate = new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "signer.pfx"), "test");
+            X509Certificate2 publicOnly = new X509Certificate2(certificate.RawData);
+
+            Assert.False(SignXml.SignToXmlFile(source, Path.Combine(folder, "unsigned.xml"), publicOnly));
+            Assert.False(File.Exists(Path.Combine(folder, "unsigned.xml")));
 
             Assert.True(SignXml.SignToXmlFile(source, signed, certificate));
-            Assert.True(SignXml.VerifyXmlFile(signed));
+            Assert.False(SignXml.VerifyXmlFile(signed));
+            X509Store store = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadWrite);
+            store.Add(publicOnly);
+            try
+            {
+                Assert.True(SignXml.VerifyXmlFile(signed));
+            }
+            finally
+            {
+                store.Remove(publicOnly);
+                store.Close();
+            }
         }
 
         [Fact]
