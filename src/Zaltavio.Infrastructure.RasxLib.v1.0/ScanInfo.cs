@@ -243,13 +243,13 @@ namespace Zaltavio.Infrastructure.RasxLib
 			DateTime dt;
 			if (header.ContainsKey("*MEAS_SCAN_START_TIME")) 
 			{
-				DateTime.TryParseExact(header["*MEAS_SCAN_START_TIME"], dateFormats, null, System.Globalization.DateTimeStyles.None, out dt);
+				DateTime.TryParseExact(header["*MEAS_SCAN_START_TIME"], dateFormats, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dt);
 				StartTime = dt.ToUniversalTime();
 				header.Remove("*MEAS_SCAN_START_TIME");
 			}
 			if (header.ContainsKey("*MEAS_SCAN_END_TIME")) 
 			{
-				DateTime.TryParseExact(header["*MEAS_SCAN_END_TIME"], dateFormats, null, System.Globalization.DateTimeStyles.None, out dt);
+				DateTime.TryParseExact(header["*MEAS_SCAN_END_TIME"], dateFormats, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dt);
 				EndTime = dt.ToUniversalTime();
 				header.Remove("*MEAS_SCAN_END_TIME");
 			}			
@@ -295,13 +295,13 @@ namespace Zaltavio.Infrastructure.RasxLib
 
 			if (header.ContainsKey("*DSC_MEAS_START_TIME"))
 			{
-				DateTime.TryParseExact(header["*DSC_MEAS_START_TIME"], dateFormats, null, System.Globalization.DateTimeStyles.None, out dt);
+				DateTime.TryParseExact(header["*DSC_MEAS_START_TIME"], dateFormats, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dt);
 				DscStartTime = dt.ToUniversalTime();
 				header.Remove("*DSC_MEAS_START_TIME");
 			}
 			if (header.ContainsKey("*DSC_MEAS_END_TIME"))
 			{
-				DateTime.TryParseExact(header["*DSC_MEAS_END_TIME"], dateFormats, null, System.Globalization.DateTimeStyles.None, out dt);
+				DateTime.TryParseExact(header["*DSC_MEAS_END_TIME"], dateFormats, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dt);
 				DscEndTime = dt.ToUniversalTime();
 				header.Remove("*DSC_MEAS_END_TIME");
 			}	
@@ -361,10 +361,10 @@ namespace Zaltavio.Infrastructure.RasxLib
 			}
 
 			string dateFormat = "yyyy-MM-dd HH:mm:ss";
-			header["*MEAS_SCAN_START_TIME"] = StartTime.ToLocalTime().ToString(dateFormat);
+			header["*MEAS_SCAN_START_TIME"] = StartTime.ToLocalTime().ToString(dateFormat, System.Globalization.CultureInfo.InvariantCulture);
 			if (!EndTime.Equals(default(DateTime)))
 			{
-				header["*MEAS_SCAN_END_TIME"] = EndTime.ToLocalTime().ToString(dateFormat);
+				header["*MEAS_SCAN_END_TIME"] = EndTime.ToLocalTime().ToString(dateFormat, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			
 			header["*MEAS_SCAN_UNEQUALY_SPACED"] = UnequalySpaced.ToString();
@@ -373,11 +373,11 @@ namespace Zaltavio.Infrastructure.RasxLib
 
 			if (!DscStartTime.Equals(default(DateTime)))
 			{
-				header["*DSC_MEAS_START_TIME"] = DscStartTime.ToLocalTime().ToString(dateFormat);
+				header["*DSC_MEAS_START_TIME"] = DscStartTime.ToLocalTime().ToString(dateFormat, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			if (!DscEndTime.Equals(default(DateTime)))
 			{
-				header["*DSC_MEAS_END_TIME"] = DscEndTime.ToLocalTime().ToString(dateFormat);
+				header["*DSC_MEAS_END_TIME"] = DscEndTime.ToLocalTime().ToString(dateFormat, System.Globalization.CultureInfo.InvariantCulture);
 			}
 		}
 

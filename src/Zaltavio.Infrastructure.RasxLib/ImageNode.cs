@@ -243,6 +243,11 @@ namespace Zaltavio.Infrastructure.RasxLib
                 Pixels = new byte[length];
                 fs.Read(Pixels, 0, length);
             }
+            string esdFileName = Path.Combine(nodeFolder, "ImageEsd" + index + ".bin");
+            if (File.Exists(esdFileName))
+            {
+                PixelEsds = File.ReadAllBytes(esdFileName);
+            }
         }
         #endregion
 
@@ -301,8 +306,7 @@ namespace Zaltavio.Infrastructure.RasxLib
                 }
                 using (Stream zipStrm = entry.Open())
                 {
-                    Pixels = new byte[length];
-                    zipStrm.Read(Pixels, 0, length);
+                    Pixels = new BinaryReader(zipStrm).ReadBytes(length);
                 }
                 ContentHashList[fileName] = Node.ComputeContentHash(Pixels);
             }
@@ -319,8 +323,7 @@ namespace Zaltavio.Infrastructure.RasxLib
                 }
                 using (Stream zipStream = entry.Open())
                 {
-                    PixelEsds = new byte[length];
-                    zipStream.Read(PixelEsds, 0, length);
+                    PixelEsds = new BinaryReader(zipStream).ReadBytes(length);
                 }
                 ContentHashList[fileName] = Node.ComputeContentHash(PixelEsds);
             }

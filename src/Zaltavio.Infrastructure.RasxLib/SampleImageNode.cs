@@ -101,7 +101,10 @@ namespace Zaltavio.Infrastructure.RasxLib
             {
                 using (Stream zipStream = entry.Open())
                 {
-                    System.Drawing.Image i = System.Drawing.Image.FromStream(zipStream);
+                    // GDI+ reads an image from its stream for as long as the image lives: give it a copy that stays open.
+                    MemoryStream imageStream = new MemoryStream();
+                    zipStream.CopyTo(imageStream);
+                    System.Drawing.Image i = System.Drawing.Image.FromStream(imageStream);
                     Image = i as Bitmap;
                 }
             }

@@ -86,7 +86,7 @@ namespace Zaltavio.Infrastructure.RasxLib.Tests
         public void LegacyFolderLayoutReadsBackWhatWasWritten()
         {
             ProfileNode profile = MakeProfileNode();
-            profile.WriteData(folder, 0);
+            RasxReaderTests.InCommaLocale(() => profile.WriteData(folder, 0));
             ImageNode image = new ImageNode();
             image.ImportRISerializableImage(RasxReaderTests.MakeImage(16, "long int", 4));
             image.WriteData(folder, 1);

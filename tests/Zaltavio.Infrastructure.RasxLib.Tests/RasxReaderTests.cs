@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
+using System.IO.Packaging;
+using System.Linq;
+using System.Threading;
 using Xunit;
 using Zaltavio.Infrastructure.IO;
 using Zaltavio.Infrastructure.RasxLib;
@@ -27,6 +31,20 @@ namespace Zaltavio.Infrastructure.RasxLib.Tests
                 }
             }
             return data;
+        }
+
+        internal static void InCommaLocale(Action action)
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         private static readonly double[][] FirstPoints = { new[] { 20.0, 100, 1 }, new[] { 20.01, 150.5, 1 }, new[] { 20.02, 120, 2 } };
@@ -78,7 +96,8 @@ namespace Zaltavio.Infrastructure.RasxLib.Tests
         [Fact]
         public void WrittenProfilesAndImagesReadBackEqual()
         {
-            string path = WriteSample();
+            string path = null;
+            InCommaLocale(() => path = WriteSample());
 
             RasxReader reader = new RasxReader();
             Assert.True(reader.Open(path));
@@ -116,6 +135,64 @@ namespace Zaltavio.Infrastructure.RasxLib.Tests
             Assert.Equal("Omega", image.Header["*MEAS_SCAN_AXIS_X"]);
             Assert.Equal(expected.Pixels, image.Pixels);
             Assert.Equal(expected.PixelEsds, image.PixelEsds);
+        }
+
+        [Fact]
+        public void OpticsAndCountersAfterAGapInTheirNumberingAreKept()
+        {
+            ProfileNode node = new ProfileNode();
+            node.ImportRasData(MakeProfile(FirstPoints, "*HW_I_OPT_ID-1", "CBO0021", "*HW_R_OPT_ID-2", "RSO0021",
+                "*HW_COUNTER_ID-0", "CUT0051", "*HW_COUNTER_ID-2", "CMC0020"));
+
+            Assert.Equal(new[] { "IncidentCBO", "ReceivingOptics2", "Detector", "DetectorMonochromator" },
+                node.MeasurementConditions.HWConfigurations.Categories.Select(c => c.Name));
+        }
+
+        private class ShortReadStream : MemoryStream
+        {
+            public ShortReadStream(byte[] data) : base(data)
+            {
+            }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                return base.Read(buffer, offset, Math.Min(count, 1000));
+            }
+        }
+
+        [Fact]
+        public void ImageIsReadWholeFromAStreamThatGivesShortReads()
+        {
+            ImageNode written = new ImageNode();
+            written.ImportRISerializableImage(MakeImage(64));
+            MemoryStream packed = new MemoryStream();
+            using (ZipArchive archive = new ZipArchive(packed, ZipArchiveMode.Create, true))
+            {
+                written.WriteData(archive, 0);
+            }
+            // Stored (uncompressed) entries hand the archive stream's short reads straight to the node.
+            MemoryStream stored = new MemoryStream();
+            using (ZipArchive archive = new ZipArchive(new MemoryStream(packed.ToArray())))
+            using (Package package = Package.Open(stored, FileMode.Create))
+            {
+                foreach (ZipArchiveEntry entry in archive.Entries)
+                {
+                    PackagePart part = package.CreatePart(new Uri("/" + entry.FullName, UriKind.Relative), "application/octet-stream", CompressionOption.NotCompressed);
+                    using (Stream from = entry.Open())
+                    using (Stream to = part.GetStream())
+                    {
+                        from.CopyTo(to);
+                    }
+                }
+            }
+
+            ImageNode read = new ImageNode();
+            using (ZipArchive archive = new ZipArchive(new ShortReadStream(stored.ToArray())))
+            {
+                read.ReadData(archive, "Data0", 0);
+            }
+            Assert.Equal(written.Pixels, read.Pixels);
+            Assert.Equal(written.PixelEsds, read.PixelEsds);
         }
 
         [Fact]

@@ -95,7 +95,7 @@ namespace Zaltavio.Infrastructure.RasxLib
             const double minResolution = 1e-06;
             double dResolution = minResolution;
             if (MeasurementConditions.ScanInformation.Resolution != null
-                && double.TryParse(MeasurementConditions.ScanInformation.Resolution, out dResolution) == false)
+                && double.TryParse(MeasurementConditions.ScanInformation.Resolution, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dResolution) == false)
             {
                 dResolution = minResolution;
             }
@@ -127,7 +127,7 @@ namespace Zaltavio.Infrastructure.RasxLib
             const double minResolution = 1e-06;
             double dResolution = minResolution;
             if (MeasurementConditions.ScanInformation.Resolution != null
-                && double.TryParse(MeasurementConditions.ScanInformation.Resolution, out dResolution) == false)
+                && double.TryParse(MeasurementConditions.ScanInformation.Resolution, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dResolution) == false)
             {
                 dResolution = minResolution;
             }
@@ -225,7 +225,7 @@ namespace Zaltavio.Infrastructure.RasxLib
                 while (sr.Peek() >= 0)
                 {
                     string line = sr.ReadLine();
-                    string[] values = line.Split(delimiterChars);
+                    string[] values = line.Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries);
                     if(values.Count() == 0)
                     {
                         continue;
@@ -268,7 +268,7 @@ namespace Zaltavio.Infrastructure.RasxLib
             for (long count = 0; count < lines.LongLength; ++count)
             {
                 string line = lines[count];
-                string[] values = line.Split(columnDiv);
+                string[] values = line.Split(columnDiv, StringSplitOptions.RemoveEmptyEntries);
                 if (values.Count() == 0)
                 {
                     continue;

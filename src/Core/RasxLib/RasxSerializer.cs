@@ -135,10 +135,10 @@ namespace Zaltavio.Infrastructure.RasxLib
         /// <returns>Whether all of them are equal.</returns>
         private static bool CheckHashes(XElement rootElement, List<Node> nodes)
         {
-            foreach (Node node in nodes)
+            foreach (XElement nodeElement in rootElement.Elements())
             {
-                XElement nodeElement = rootElement.Element(node.Name);
-                XElement hashElement = nodeElement != null ? nodeElement.Element("ContentHashList") : null;
+                Node node = nodes.Find(x => x.Name == nodeElement.Name.LocalName);
+                XElement hashElement = nodeElement.Element("ContentHashList");
                 if (hashElement == null)
                 {
                     continue;
@@ -152,7 +152,7 @@ namespace Zaltavio.Infrastructure.RasxLib
                 foreach (KeyValuePair<string, string> savedHash in savedHashes)
                 {
                     string hash;
-                    if (!node.ContentHashList.TryGetValue(savedHash.Key, out hash) || hash != savedHash.Value)
+                    if (node == null || !node.ContentHashList.TryGetValue(savedHash.Key, out hash) || hash != savedHash.Value)
                     {
                         return false;
                     }

@@ -98,7 +98,7 @@ namespace Zaltavio.Infrastructure.RasxLib
             {
                 string idKey = string.Format("*HW_I_OPT_ID-{0}", i);
                 if (!header.ContainsKey(idKey))
-                    break;
+                    continue;
                 unitName = RASUnitNameInternal.GetUnitNameInternalByRasID(header[idKey]);
                 if (unitName != null)
                 {
@@ -114,7 +114,7 @@ namespace Zaltavio.Infrastructure.RasxLib
             {
                 string idKey = string.Format("*HW_R_OPT_ID-{0}", i);
                 if (!header.ContainsKey(idKey))
-                    break;
+                    continue;
                 unitName = RASUnitNameInternal.GetUnitNameInternalByRasID(header[idKey]);
                 if (unitName != null)
                 {
@@ -130,7 +130,7 @@ namespace Zaltavio.Infrastructure.RasxLib
             {
                 string idKey = string.Format("*HW_COUNTER_ID-{0}", i);
                 if (!header.ContainsKey(idKey))
-                    break;
+                    continue;
                 unitName = RASUnitNameInternal.GetUnitNameInternalByRasID(header[idKey]);
                 if (unitName != null)
                 {

@@ -464,7 +464,7 @@ namespace Zaltavio.Infrastructure.RasxLib
             }
             else
             {
-                imgInfo = null;
+                ImageInformation = null;
             }
         }
 
