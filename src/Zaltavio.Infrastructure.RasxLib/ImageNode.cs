@@ -140,7 +140,7 @@ namespace Zaltavio.Infrastructure.RasxLib
         public override void WriteData(ZipArchive archive, int index)
         {
             string xmlFileName = "MesurementConditions" + index.ToString() + ".xml";
-            string xmlEntryName = "Data" + index.ToString() + "/" + xmlFileName;
+            string entryName = "Data" + index.ToString() + "/" + xmlFileName;
             string xml = string.Empty;
             using (StringWriterUTF8 sw = new StringWriterUTF8())
             {
@@ -161,7 +161,7 @@ namespace Zaltavio.Infrastructure.RasxLib
 
                 xml = sw.ToString();
             }
-            ZipArchiveEntry entry = archive.CreateEntry(xmlEntryName);
+            ZipArchiveEntry entry = archive.CreateEntry(entryName);
             using (Stream zipStream = entry.Open())
             {
                 using (StreamWriter zipStrm = new StreamWriter(zipStream, System.Text.Encoding.UTF8))
@@ -175,9 +175,9 @@ namespace Zaltavio.Infrastructure.RasxLib
             if (Pixels != null)
             {
                 string fileName = "Image" + index.ToString() + ".bin";
-                xmlEntryName = "Data" + index.ToString() + "/" + fileName;
+                entryName = "Data" + index.ToString() + "/" + fileName;
 
-                entry = archive.CreateEntry(xmlEntryName);
+                entry = archive.CreateEntry(entryName);
                 using (MemoryStream inStream = new MemoryStream())
                 {
                     inStream.Write(Pixels, 0, Pixels.Length);
@@ -191,9 +191,9 @@ namespace Zaltavio.Infrastructure.RasxLib
             if (PixelEsds != null)
             {
                 string fileName = "ImageEsd" + index.ToString() + ".bin";
-                xmlEntryName = "Data" + index.ToString() + "/" + fileName;
+                entryName = "Data" + index.ToString() + "/" + fileName;
 
-                entry = archive.CreateEntry(xmlEntryName);
+                entry = archive.CreateEntry(entryName);
                 using (MemoryStream outStream = new MemoryStream())
                 {
                     outStream.Write(PixelEsds, 0, PixelEsds.Length);
@@ -260,8 +260,8 @@ namespace Zaltavio.Infrastructure.RasxLib
         public override void ReadData(ZipArchive archive, string name, int index)
         {
             string xmlFileName = "MesurementConditions" + index.ToString() + ".xml";
-            string xmlEntryName = name + "/" + xmlFileName;
-            ZipArchiveEntry entry = archive.GetEntry(xmlEntryName);
+            string entryName = name + "/" + xmlFileName;
+            ZipArchiveEntry entry = archive.GetEntry(entryName);
             string xml = string.Empty;
             if (entry != null)
             {
@@ -295,9 +295,9 @@ namespace Zaltavio.Infrastructure.RasxLib
             }
 
             string fileName = "Image" + index.ToString() + ".bin";
-            xmlEntryName = name + "/" + fileName;
+            entryName = name + "/" + fileName;
 
-            entry = archive.GetEntry(xmlEntryName);
+            entry = archive.GetEntry(entryName);
             if (entry != null)
             {
                 if (length > entry.Length)
@@ -312,9 +312,9 @@ namespace Zaltavio.Infrastructure.RasxLib
             }
 
             fileName = "ImageEsd" + index.ToString() + ".bin";
-            xmlEntryName = name + "/" + fileName;
+            entryName = name + "/" + fileName;
 
-            entry = archive.GetEntry(xmlEntryName);
+            entry = archive.GetEntry(entryName);
             if (entry != null)
             {
                 if (length > entry.Length)

@@ -70,20 +70,20 @@ namespace Zaltavio.Infrastructure.RasxLib
                 SampleInformation.ImportRasDataHeader(RASHeader);
             }
 
-            RSMInfo rsmInfro = new RSMInfo();
-            if (rsmInfro.ImportRasDataHeader(RASHeader))
+            RSMInfo rsmInfo = new RSMInfo();
+            if (rsmInfo.ImportRasDataHeader(RASHeader))
             {
-                RSMInformation = rsmInfro;
+                RSMInformation = rsmInfo;
             }
             else
             {
                 RSMInformation = null;
             }
 
-            PoleFigureInfo pfInfro = new PoleFigureInfo();
-            if (pfInfro.ImportRasDataHeader(RASHeader))
+            PoleFigureInfo pfInfo = new PoleFigureInfo();
+            if (pfInfo.ImportRasDataHeader(RASHeader))
             {
-                PoleFigureInformation = pfInfro;
+                PoleFigureInformation = pfInfo;
             }
             else
             {
@@ -254,10 +254,10 @@ namespace Zaltavio.Infrastructure.RasxLib
                     return;
                 }
 
-                string xyri = ImageInformation.DTHeader["XY_STAGE_VALUES"];
+                string xyValues = ImageInformation.DTHeader["XY_STAGE_VALUES"];
                 string units = ImageInformation.DTHeader["XY_STAGE_UNITS"];
 
-                string[] values = xyri.Split(new char[] { ' ' });
+                string[] values = xyValues.Split(new char[] { ' ' });
                 string[] unitsarr = units.Split(new char[] { ' ' }); 
 
                 if (values.Count() != 2 || unitsarr.Count() != 2)

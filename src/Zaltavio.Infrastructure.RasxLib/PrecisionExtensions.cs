@@ -35,8 +35,8 @@ namespace Zaltavio.Infrastructure.RasxLib
         public static string GetFormat(double resolution)
         {
             //digit counter
-            var lprecision = resolution.CalcPrecision();
-            return "{0:f" + lprecision.ToString() + "}";
+            var precision = resolution.CalcPrecision();
+            return "{0:f" + precision.ToString() + "}";
         }
     }
 

@@ -22,7 +22,7 @@ namespace Zaltavio.Infrastructure.RasxLib
         public override void WriteData(ZipArchive archive, int index)
         {
             string xmlFileName = "SampleImageInfo" + index.ToString() + ".xml";
-            string xmlEntryName = "Data" + index.ToString() + "/" + xmlFileName;
+            string entryName = "Data" + index.ToString() + "/" + xmlFileName;
 
             string xml = string.Empty;
             using (StringWriterUTF8 sw = new StringWriterUTF8())
@@ -44,7 +44,7 @@ namespace Zaltavio.Infrastructure.RasxLib
 
                 xml = sw.ToString();
             }
-            using (Stream zipStream = archive.CreateEntry(xmlEntryName).Open())
+            using (Stream zipStream = archive.CreateEntry(entryName).Open())
             {
                 using (StreamWriter zipStrm = new StreamWriter(zipStream, System.Text.Encoding.UTF8))
                 {
@@ -57,8 +57,8 @@ namespace Zaltavio.Infrastructure.RasxLib
             if (Image != null)
             {
                 string filename = "Image" + index.ToString() + ".png";
-                xmlEntryName = "Data" + index.ToString() + "/" + filename;
-                using (Stream zipStream = archive.CreateEntry(xmlEntryName).Open())
+                entryName = "Data" + index.ToString() + "/" + filename;
+                using (Stream zipStream = archive.CreateEntry(entryName).Open())
                 {
                     Image.Save(zipStream, ImageFormat.Png);
                 }
@@ -68,9 +68,9 @@ namespace Zaltavio.Infrastructure.RasxLib
         public override void ReadData(ZipArchive archive, string name, int index)
         {
             string xmlFileName = "SampleImageInfo" + index.ToString() + ".xml";
-            string xmlEntryName = name + "/" + xmlFileName;
+            string entryName = name + "/" + xmlFileName;
 
-            ZipArchiveEntry entry = archive.GetEntry(xmlEntryName);
+            ZipArchiveEntry entry = archive.GetEntry(entryName);
             string xml = string.Empty;
             if (entry != null)
             {
@@ -95,8 +95,8 @@ namespace Zaltavio.Infrastructure.RasxLib
 
             //read the sample image
             string filename = "Image" + index.ToString() + ".png";
-            xmlEntryName = name + "/" + filename;
-            entry = archive.GetEntry(xmlEntryName);
+            entryName = name + "/" + filename;
+            entry = archive.GetEntry(entryName);
             if (entry != null)
             {
                 using (Stream zipStream = entry.Open())

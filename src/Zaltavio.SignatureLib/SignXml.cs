@@ -273,11 +273,11 @@ namespace Zaltavio.SignatureLib
             List<XmlNode> signatureNodes = GetSignatureNodes(documentElement);
             signatureNodes.Reverse();
 
-            foreach (var i in signatureNodes)
+            foreach (var signatureNode in signatureNodes)
             {
                 // Load the signature node.
                 var signedXml = new SignedXml(documentElement);
-                signedXml.LoadXml((XmlElement)i);
+                signedXml.LoadXml((XmlElement)signatureNode);
 
                 // Check the signature against a trusted key, never the key it carries: a certificate
                 // must chain to a trusted root, any other signature must be made with the container's key.
@@ -300,7 +300,7 @@ namespace Zaltavio.SignatureLib
                 }
 
                 // remove next signature node...
-                documentElement.RemoveChild(i);
+                documentElement.RemoveChild(signatureNode);
             }
 
             return result;
@@ -661,17 +661,17 @@ namespace Zaltavio.SignatureLib
             string signatureId = "Signature" + (sigNodes.Count == 1 ? "" : (sigNodes.Count - 1).ToString());
 
             // The latest XmlNode is "Signature".
-            foreach (var i in sigNodes)
+            foreach (var sigNode in sigNodes)
             {
                 var attSignatures =
-                    ((IEnumerable)i.Attributes)
+                    ((IEnumerable)sigNode.Attributes)
                     .Cast<XmlNode>()
                     .Where(a => a.Name == "Id")
                     .Where(a => a.Value == signatureId)
                     .ToList();
 
                 if (attSignatures.Count == 1) {
-                    return i;
+                    return sigNode;
                 }
             }
 
