@@ -178,15 +178,11 @@ namespace Zaltavio.Infrastructure.RasxLib
                 entryName = "Data" + index.ToString() + "/" + fileName;
 
                 entry = archive.CreateEntry(entryName);
-                using (MemoryStream inStream = new MemoryStream())
+                using (Stream zipStream = entry.Open())
                 {
-                    inStream.Write(Pixels, 0, Pixels.Length);
-                    using (Stream zipStream = entry.Open())
-                    {
-                        zipStream.Write(inStream.ToArray(), 0, inStream.ToArray().Length);
-                    }
-                    ContentHashList[fileName] = Node.ComputeContentHash(Pixels);
+                    zipStream.Write(Pixels, 0, Pixels.Length);
                 }
+                ContentHashList[fileName] = Node.ComputeContentHash(Pixels);
             }
             if (PixelEsds != null)
             {
@@ -194,15 +190,11 @@ namespace Zaltavio.Infrastructure.RasxLib
                 entryName = "Data" + index.ToString() + "/" + fileName;
 
                 entry = archive.CreateEntry(entryName);
-                using (MemoryStream outStream = new MemoryStream())
+                using (Stream zipStream = entry.Open())
                 {
-                    outStream.Write(PixelEsds, 0, PixelEsds.Length);
-                    using (Stream zipStream = entry.Open())
-                    {
-                        zipStream.Write(outStream.ToArray(), 0, outStream.ToArray().Length);
-                    }
-                    ContentHashList[fileName] = Node.ComputeContentHash(PixelEsds);
+                    zipStream.Write(PixelEsds, 0, PixelEsds.Length);
                 }
+                ContentHashList[fileName] = Node.ComputeContentHash(PixelEsds);
             }
         }
         #endregion

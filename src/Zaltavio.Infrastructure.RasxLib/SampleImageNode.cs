@@ -104,8 +104,7 @@ namespace Zaltavio.Infrastructure.RasxLib
                     // GDI+ reads an image from its stream for as long as the image lives: give it a copy that stays open.
                     MemoryStream imageStream = new MemoryStream();
                     zipStream.CopyTo(imageStream);
-                    System.Drawing.Image i = System.Drawing.Image.FromStream(imageStream);
-                    Image = i as Bitmap;
+                    Image = System.Drawing.Image.FromStream(imageStream) as Bitmap;
                 }
             }
         }
