@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Collections;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
@@ -256,7 +255,7 @@ namespace Zaltavio.SignatureLib
             if (xmlDoc == null) { throw new ArgumentException("xmlDoc"); }
 
             // Check arguments.
-            if (xmlDoc.GetElementsByTagName("Signature").Count <= 0)
+            if (xmlDoc.GetElementsByTagName(SignXml.signatureElementName).Count <= 0)
             {
                 throw new CryptographicException("Verification failed: No <Signature> node was found in the document.");
             }
@@ -429,7 +428,7 @@ namespace Zaltavio.SignatureLib
         public static List<XmlNode> GetSignatureNodes(XmlElement rootNode)
         {
             // Get a list of the child signature nodes.
-            return ((IEnumerable)rootNode.ChildNodes)
+            return rootNode.ChildNodes
                 .Cast<XmlNode>()
                 .Where(nd => nd.Name == SignXml.signatureElementName)
                 .ToList();
@@ -591,7 +590,7 @@ namespace Zaltavio.SignatureLib
             }
 
             foreach (var nd in 
-                ((IEnumerable)signatureNode.ChildNodes)
+                signatureNode.ChildNodes
                 .Cast<XmlNode>()
                 .Where(a => a.Name == "KeyInfo")
                 .ToList())
@@ -622,14 +621,14 @@ namespace Zaltavio.SignatureLib
                 return null;
             }
 
-            string signatureId = "Signature" + (index == 0 ? "" : index.ToString());
+            string signatureId = SignXml.signatureIdValue + (index == 0 ? "" : index.ToString());
 
             // Get the Signature nodes.
             foreach (var sig in SignatureNodes)
             {
                 // Get the Attributes of the Signature node.
                 var attSignatures =
-                    ((IEnumerable)sig.Attributes)
+                    sig.Attributes
                     .Cast<XmlNode>()
                     .Where(a => a.Name == "Id")
                     .Where(a => a.Value == signatureId)
@@ -658,13 +657,13 @@ namespace Zaltavio.SignatureLib
                 return null;
             }
 
-            string signatureId = "Signature" + (sigNodes.Count == 1 ? "" : (sigNodes.Count - 1).ToString());
+            string signatureId = SignXml.signatureIdValue + (sigNodes.Count == 1 ? "" : (sigNodes.Count - 1).ToString());
 
             // The latest XmlNode is "Signature".
             foreach (var sigNode in sigNodes)
             {
                 var attSignatures =
-                    ((IEnumerable)sigNode.Attributes)
+                    sigNode.Attributes
                     .Cast<XmlNode>()
                     .Where(a => a.Name == "Id")
                     .Where(a => a.Value == signatureId)
